@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using System.Drawing;
 using System;
+using System.Collections.Generic;
 using System.Timers;
 using System.ComponentModel;
 
@@ -454,6 +455,51 @@ namespace HScroller
         {
             get { return img; }
             set { img = value; }
+        }
+    }
+
+    public class ScrollingBoxCollection
+    {
+        private List<ScrollingBoxItem> list;
+
+        public event EventHandler OnCollectionChanged;
+
+        public ScrollingBoxCollection()
+        {
+            list = new List<ScrollingBoxItem>();
+        }
+
+        public int Count
+        {
+            get { return list.Count; }
+        }
+
+        public ScrollingBoxItem this[int index]
+        {
+            get { return list[index]; }
+        }
+
+        public void Clear()
+        {
+            list.Clear();
+            CollectionChanged();
+        }
+
+        public void Add(String Text, Font Fnt, Color Clr)
+        {
+            Add(new ScrollingBoxText(Text, Fnt, Clr));
+        }
+
+        public void Add(ScrollingBoxItem item)
+        {
+            list.Add(item);
+            CollectionChanged();
+        }
+
+        private void CollectionChanged()
+        {
+            if (OnCollectionChanged != null)
+                OnCollectionChanged(this, EventArgs.Empty);
         }
     }
 }
