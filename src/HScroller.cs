@@ -330,6 +330,7 @@ namespace HScroller
         {
             isMouseDown = true;
             mousePos = new Point(e.X, e.Y);
+            lastX = e.X;
             timer.Enabled = false;
             Cursor = Cursors.Hand;
         }
