@@ -39,6 +39,9 @@ namespace HScroller
 
             timer = new System.Timers.Timer();
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
+            // Ticks run on the control's thread, not the timer's pool thread, so they never move
+            // items while a resize or item change rebuilds them.
+            timer.SynchronizingObject = this;
             // The timer starts at construction, so scrolling runs until ScrollEnabled is set
             // false.
             timer.Enabled = true;
@@ -224,6 +227,12 @@ namespace HScroller
 
         void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // A tick sent to the control's thread before the timer was stopped is dropped, so a
+            // paused strip holds still.
+            if (!timer.Enabled)
+            {
+                return;
+            }
             // StopWhenInt set to 0 means never auto-stop. Otherwise WhenReach counts down once per
             // tick. With a value of 3, the fourth tick finds 0, reloads the count and disables the
             // timer. That tick still moves the items once.

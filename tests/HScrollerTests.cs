@@ -48,13 +48,21 @@ namespace HScroller.Tests
             return runs;
         }
 
+        // Handles the ticks the timer sends to the control's thread for the given time.
+        static void Pump(int ms)
+        {
+            Stopwatch w = Stopwatch.StartNew();
+            while (w.ElapsedMilliseconds < ms)
+                Application.DoEvents();
+        }
+
         // Runs the timer until StopWhenInt stops it.
         static void RunUntilStopped(HScroller s)
         {
             s.ScrollEnabled = true;
             Stopwatch w = Stopwatch.StartNew();
             while (s.ScrollEnabled && w.ElapsedMilliseconds < 10000)
-                Thread.Sleep(5);
+                Application.DoEvents();
             Assert.False(s.ScrollEnabled);
         }
 
@@ -73,15 +81,19 @@ namespace HScroller.Tests
         public void ScrollEnabledHoldsAndResumes()
         {
             TestScroller s = Scroller(100, 10);
-            Thread.Sleep(200);
+            int tickThread = 0;
+            s.timer.Elapsed += delegate { tickThread = Thread.CurrentThread.ManagedThreadId; };
+            Pump(200);
             Assert.Empty(Red(s));
             s.ScrollEnabled = true;
-            Thread.Sleep(300);
+            Pump(300);
             s.ScrollEnabled = false;
             List<string> moved = Red(s);
             Assert.NotEmpty(moved);
-            Thread.Sleep(200);
+            Pump(200);
             Assert.Equal(moved, Red(s));
+            // Ticks move the items on the control's own thread.
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, tickThread);
         }
 
         [Fact]
@@ -91,7 +103,7 @@ namespace HScroller.Tests
             s.StopWhenInt = 3;
             RunUntilStopped(s);
             Assert.Equal(new[] { "96-99" }, Red(s));
-            Thread.Sleep(200);
+            Pump(200);
             Assert.Equal(new[] { "96-99" }, Red(s));
         }
 
