@@ -302,9 +302,12 @@ namespace HScroller
                 {
                     if (item.GetType() == typeof(ScrollingBoxText))
                     {
-                        g.DrawString(((ScrollingBoxText)item).Text,
-                                 ((ScrollingBoxText)item).Fnt,
-                                 new SolidBrush(((ScrollingBoxText)item).Clr), item.rectF);
+                        using (SolidBrush brush = new SolidBrush(((ScrollingBoxText)item).Clr))
+                        {
+                            g.DrawString(((ScrollingBoxText)item).Text,
+                                     ((ScrollingBoxText)item).Fnt,
+                                     brush, item.rectF);
+                        }
                     }
                     else if (item.GetType() == typeof(ScrollingBoxImage))
                     {
