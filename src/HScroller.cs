@@ -262,7 +262,14 @@ namespace HScroller
         public ScrollingBoxCollection Items
         {
             get { return items; }
-            set { items = value; }
+            set
+            {
+                // The change handler moves to the new collection, whose items are laid out at once.
+                items.OnCollectionChanged -= new EventHandler(items_OnCollectionChanged);
+                items = value;
+                items.OnCollectionChanged += new EventHandler(items_OnCollectionChanged);
+                RecalculateItems();
+            }
         }
 
         [Browsable(true), DefaultValueAttribute(true)]

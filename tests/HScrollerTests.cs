@@ -160,6 +160,19 @@ namespace HScroller.Tests
         }
 
         [Fact]
+        public void ItemsSetToANewCollectionAreLaidOutAsItChanges()
+        {
+            TestScroller s = Scroller(100, 10);
+            // The old 10-pixel copies give way to copies of the 20-pixel item added afterwards.
+            ScrollingBoxItem wide = Scroller(100, 20).Items[0];
+            s.Items = new ScrollingBoxCollection();
+            s.Items.Add(wide);
+            s.Wheel(120);
+            s.Wheel(120);
+            Assert.Equal(new[] { "80-99" }, Red(s));
+        }
+
+        [Fact]
         public void BorderIsDrawnUnlessBorderStyleIsNone()
         {
             TestScroller s = Scroller(60, 10);
