@@ -150,6 +150,7 @@ namespace HScroller
                     }
                 }
             }
+            g.Dispose();
         }
 
         private void PositionItems()
