@@ -61,7 +61,7 @@ namespace HScroller
 
             for (int i = 0; i < items.Count; i++)
             {
-                ScrollingBoxItem item = (ScrollingBoxItem)items[i];
+                ScrollingBoxItem item = items[i];
 
                 if (item.GetType() == typeof(ScrollingBoxText))
                 {
@@ -98,7 +98,7 @@ namespace HScroller
                 {
                     for (int i = 0; i < items.Count; i++)
                     {
-                        ScrollingBoxItem item = (ScrollingBoxItem)items[i];
+                        ScrollingBoxItem item = items[i];
 
                         if (item.GetType() == typeof(ScrollingBoxText))
                         {
@@ -118,7 +118,7 @@ namespace HScroller
 
                 for (int i = 0; i < DrwItms.Count; i++)
                 {
-                    ScrollingBoxItem item = (ScrollingBoxItem)DrwItms[i];
+                    ScrollingBoxItem item = DrwItms[i];
 
                     if (item.GetType() == typeof(ScrollingBoxText))
                     {
@@ -140,7 +140,7 @@ namespace HScroller
                     {
                         // The first copy starts just past the right edge, so the strip scrolls in
                         // from the right on start and after every recalculation.
-                        item.rectF.X = (float)this.Width;
+                        item.rectF.X = this.Width;
                     }
                     else
                     {
@@ -157,7 +157,7 @@ namespace HScroller
         {
             for (int i = 0; i < DrwItms.Count; i++)
             {
-                ScrollingBoxItem item = (ScrollingBoxItem)DrwItms[i];
+                ScrollingBoxItem item = DrwItms[i];
 
                 if (Direction == "L")
                 {
@@ -303,7 +303,7 @@ namespace HScroller
 
             for (int i = 0; i < DrwItms.Count; i++)
             {
-                ScrollingBoxItem item = (ScrollingBoxItem)DrwItms[i];
+                ScrollingBoxItem item = DrwItms[i];
 
                 // Items outside the invalidated area are not drawn.
                 if (clipArea.IntersectsWith(item.rectF))
