@@ -12,10 +12,10 @@ namespace HScroller
     {
         public System.Timers.Timer timer;
         private ScrollingBoxCollection items;
-        private ScrollingBoxCollection DrwItms;
+        private ScrollingBoxCollection drawItems;
         private string Direction = "";
-        private int StopWhenReach;
-        private int WhenReach;
+        private int stopAfterTicks;
+        private int ticksLeft;
         private bool isMouseDown = false;
         private Point mousePos = new Point();
         private int lastX = 0;
@@ -30,7 +30,7 @@ namespace HScroller
               ControlStyles.OptimizedDoubleBuffer, true);
 
             items = new ScrollingBoxCollection();
-            DrwItms = new ScrollingBoxCollection();
+            drawItems = new ScrollingBoxCollection();
             items.OnCollectionChanged += new EventHandler(items_OnCollectionChanged);
             Direction = "L";
             lastX = 0;
@@ -92,7 +92,7 @@ namespace HScroller
                 }
 
 
-                DrwItms.Clear();
+                drawItems.Clear();
 
                 for (int j = 0; j < TotWidth; j++)
                 {
@@ -103,22 +103,22 @@ namespace HScroller
                         if (item.GetType() == typeof(ScrollingBoxText))
                         {
                             ScrollingBoxText sbt = (ScrollingBoxText)item;
-                            DrwItms.Add(sbt.Text, sbt.Fnt, sbt.Clr);
+                            drawItems.Add(sbt.Text, sbt.Fnt, sbt.Clr);
                         }
                         else if (item.GetType() == typeof(ScrollingBoxImage))
                         {
                             ScrollingBoxImage sbi = (ScrollingBoxImage)item;
                             // Each copy gets its own item object around the same Image, so every
                             // copy keeps a separate rectF position.
-                            DrwItms.Add(new ScrollingBoxImage(sbi.Image));
+                            drawItems.Add(new ScrollingBoxImage(sbi.Image));
                         }
                     }
 
                 }
 
-                for (int i = 0; i < DrwItms.Count; i++)
+                for (int i = 0; i < drawItems.Count; i++)
                 {
-                    ScrollingBoxItem item = DrwItms[i];
+                    ScrollingBoxItem item = drawItems[i];
 
                     if (item.GetType() == typeof(ScrollingBoxText))
                     {
@@ -146,7 +146,7 @@ namespace HScroller
                     {
                         // Each item sits 5 pixels after the previous one, which makes the layout
                         // depend on items being processed in order.
-                        item.rectF.X = DrwItms[i - 1].rectF.X + DrwItms[i - 1].rectF.Width + 5;
+                        item.rectF.X = drawItems[i - 1].rectF.X + drawItems[i - 1].rectF.Width + 5;
                     }
                 }
             }
@@ -155,9 +155,9 @@ namespace HScroller
 
         private void PositionItems()
         {
-            for (int i = 0; i < DrwItms.Count; i++)
+            for (int i = 0; i < drawItems.Count; i++)
             {
-                ScrollingBoxItem item = DrwItms[i];
+                ScrollingBoxItem item = drawItems[i];
 
                 if (Direction == "L")
                 {
@@ -167,13 +167,13 @@ namespace HScroller
                         {
                             // Item 0 wraps behind the last item with a wider 30-pixel gap, so the
                             // end of one cycle is visibly separated from the start of the next.
-                            item.rectF.X = DrwItms[DrwItms.Count - 1].rectF.X + DrwItms[DrwItms.Count - 1].rectF.Width + 30;
+                            item.rectF.X = drawItems[drawItems.Count - 1].rectF.X + drawItems[drawItems.Count - 1].rectF.Width + 30;
                         }
                         else
                         {
                             // This relies on item i-1 having already moved this tick, so a wrapped
                             // item lands directly after its moved predecessor.
-                            item.rectF.X = DrwItms[i - 1].rectF.X + DrwItms[i - 1].rectF.Width + 5;
+                            item.rectF.X = drawItems[i - 1].rectF.X + drawItems[i - 1].rectF.Width + 5;
                         }
                     }
                     else
@@ -187,11 +187,11 @@ namespace HScroller
                     {
                         if (i == 0)
                         {
-                            item.rectF.X = DrwItms[DrwItms.Count - 1].rectF.X + DrwItms[DrwItms.Count - 1].rectF.Width + 30;
+                            item.rectF.X = drawItems[drawItems.Count - 1].rectF.X + drawItems[drawItems.Count - 1].rectF.Width + 30;
                         }
                         else
                         {
-                            item.rectF.X = DrwItms[i - 1].rectF.X + DrwItms[i - 1].rectF.Width + 5;
+                            item.rectF.X = drawItems[i - 1].rectF.X + drawItems[i - 1].rectF.Width + 5;
                         }
                     }
                     else
@@ -208,13 +208,13 @@ namespace HScroller
                     // item 0.
                     if (item.rectF.X > this.Width)
                     {
-                        if (i == DrwItms.Count - 1)
+                        if (i == drawItems.Count - 1)
                         {
-                            item.rectF.X = DrwItms[0].rectF.X - item.rectF.Width - 30;
+                            item.rectF.X = drawItems[0].rectF.X - item.rectF.Width - 30;
                         }
                         else
                         {
-                            item.rectF.X = DrwItms[i + 1].rectF.X - item.rectF.Width - 5;
+                            item.rectF.X = drawItems[i + 1].rectF.X - item.rectF.Width - 5;
                         }
                     }
                     else
@@ -234,19 +234,19 @@ namespace HScroller
             {
                 return;
             }
-            // StopWhenInt set to 0 means never auto-stop. Otherwise WhenReach counts down once per
+            // StopWhenInt set to 0 means never auto-stop. Otherwise ticksLeft counts down once per
             // tick. With a value of 3, the fourth tick finds 0, reloads the count and disables the
             // timer. That tick still moves the items once.
             if (StopWhenInt != 0)
             {
-                if (WhenReach == 0)
+                if (ticksLeft == 0)
                 {
-                    WhenReach = StopWhenInt;
+                    ticksLeft = StopWhenInt;
                     ScrollEnabled = false;
                 }
                 else
                 {
-                    WhenReach -= 1;
+                    ticksLeft -= 1;
                 }
             }
             PositionItems();
@@ -285,12 +285,12 @@ namespace HScroller
         [Browsable(true)]
         public int StopWhenInt
         {
-            get { return StopWhenReach; }
+            get { return stopAfterTicks; }
             set
             {
-                StopWhenReach = value;
+                stopAfterTicks = value;
                 // Assigning a value also restarts the countdown from the full amount.
-                WhenReach = value;
+                ticksLeft = value;
             }
         }
 
@@ -301,9 +301,9 @@ namespace HScroller
             // RectangleF.
             RectangleF clipArea = new RectangleF(e.ClipRectangle.X, e.ClipRectangle.Y, e.ClipRectangle.Width, e.ClipRectangle.Height);
 
-            for (int i = 0; i < DrwItms.Count; i++)
+            for (int i = 0; i < drawItems.Count; i++)
             {
-                ScrollingBoxItem item = DrwItms[i];
+                ScrollingBoxItem item = drawItems[i];
 
                 // Items outside the invalidated area are not drawn.
                 if (clipArea.IntersectsWith(item.rectF))
